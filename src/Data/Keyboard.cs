@@ -250,6 +250,13 @@ namespace ObvaTia.Data {
             return info;
         }
 
+        /// <summary>
+        /// The extended model ids known for a device type, the fallback id 0 first.
+        /// </summary>
+        public static List<byte> GetExtendedModelIds(KeyboardDeviceType deviceType) {
+            return extModelInfoMaps.TryGetValue(deviceType, out var infoMaps) ? infoMaps.Keys.ToList() : new List<byte>();
+        }
+
         public static String GetDeviceName(KeyboardDeviceType deviceType, byte extModelId) {
             return getExtentedModelInfo(deviceType, extModelId).Item1;
         }

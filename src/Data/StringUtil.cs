@@ -2,12 +2,12 @@ using System;
 using System.Text;
 
 namespace ObvaTia.Data {
-    public class StringUtil {
+    public static class StringUtil {
         /// <summary>
         /// Reads two hex digits per byte. An odd trailing digit makes Substring throw, and non-hex
         /// text makes Convert throw. For example, "0aFF" gives { 0x0A, 0xFF }.
         /// </summary>
-        public static byte[] ToByteArray(string hexString) {
+        public static byte[] ToByteArray(this string hexString) {
             if (string.IsNullOrEmpty(hexString)) {
                 return null;
             }
@@ -18,7 +18,7 @@ namespace ObvaTia.Data {
             return bytes;
         }
 
-        public static string ToHexString(byte[] bytes, bool upper = false) {
+        public static string ToHexString(this byte[] bytes, bool upper = false) {
             return ToHexString(bytes, 0, bytes.Length, upper);
         }
 

@@ -1,6 +1,6 @@
 using ObvaTia.Data;
 using ObvaTia.Frameworks;
-using ObvaTiaNative;
+using EBHubNative;
 
 using System.Windows.Media;
 
