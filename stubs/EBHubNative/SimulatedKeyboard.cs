@@ -48,7 +48,7 @@ namespace EBHubNative
                 ModelId = new byte[] { 0xb3, 0x5f, 0x40, 0x8e, 0xc3, 0x43 },
                 UnitId = new byte[] { 0x5e, 0x6f, 0x70, 0x81 },
                 ConnectionType = ConnectionTypeFlags.USB_v2,
-                FirmwareInfos = Firmware(14, 4, 0x28),
+                FirmwareInfos = Firmware(0x14, 4, 0x28),
                 Battery = new BatteryInfo { Level = 55, Voltage = 3800, ChargeStatus = ChargeStatusFlags.Charging },
                 Properties = new DevicePropertyInfo { ExtendedModelId = 6, DeviceName = "G915 TKL LIGHTSPEED Wireless RGB Mechanical Gaming Keyboard", ModelName1 = "G915 TKL", ModelName2 = "G915 TKL", KeyboardLayout = 1 },
                 DfuHead = Hex("4e383047010300000000000000000000"),
