@@ -441,6 +441,7 @@ namespace ObvaTia.ViewModels
             KeyboardLayerIndexs.Clear();
             KeyboardLayerItems.Clear();
             KeyboardLayerIndex = -1;
+            _keyboardConfig = null;
             KeyboardLayout = KeyboardLayerLayoutType.ANSI;
             NotifyOfPropertyChange(nameof(CanModifyRGBMapping));
         }
@@ -947,7 +948,7 @@ namespace ObvaTia.ViewModels
             // picks up the new model and layout.
             if (await SetDevicePropertyInfo(deviceItem.Info.Path, deviceItem.Info.Index, propertyInfo))
             {
-                deviceItem.UpdatePropertyInfo(propertyInfo);
+                deviceItem.UpdatePropertyInfo(await GetDevicePropertyInfo(deviceItem.Info.Path, deviceItem.Info.Index));
                 KeyboardLayout = keyboardLayout;
                 await RestartLogitechGHub();
             }
