@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using EBHubNative;
 using ObvaTia.Data;
 using ObvaTia.ViewModels;
 using Xunit;
@@ -60,6 +61,33 @@ namespace ObvaTia.Tests
             }
             Assert.NotEmpty(Keycodes.Instance.RequiredKeys);
             Assert.All(Keycodes.Instance.RequiredKeys, key => Assert.Contains(key, defaults));
+
+            // A key that a layout moves keeps its matrix position in the other layout, so a
+            // readback after a layout change gives it its own code.
+            foreach (var key in config.keymaps.layers.Where(o => o.layoutType != KeyboardLayerLayoutType.Default).GroupBy(o => o.code[0]))
+            {
+                Assert.Single(key.Select(o => (o.matrix[0][0], o.matrix[0][1])).Distinct());
+            }
+        }
+
+        /// <summary>
+        /// Writing the keymap: a found board takes an image framed by its config's DFU head and
+        /// tail, and reads back the config area from its first byte.
+        /// </summary>
+        [Fact]
+        public void FoundBoardsReadBackTheConfigAreaOfAnImageFramedByTheirConfig()
+        {
+            foreach (var device in HIDPPDeviceManager.Enumrate().Where(KeyboardConfigs.IsValid))
+            {
+                var firmware = KeyboardConfigs.FirmwareInfoToString(device.FirmwareInfos[FirmwareTypeFlags.Firmware]);
+                var config = JsonUtil.Deserialize<KeyboardConfig>(FileUtil.GetStringFromEmbeddedResource(KeyboardConfigs.ConfigMaps[firmware].ConfigPath));
+                var dfu = new KeyboardLayerDFUConfig(config.dfu);
+                var area = Enumerable.Range(0, dfu.Length).Select(i => (byte)(i % 251 + 1)).ToArray();
+                Assert.True(HIDPPWrapper.UpdateCustomConfig(device.Path, device.Index, dfu.Head.Concat(area).Concat(dfu.Tail).ToArray(), null));
+                var readback = new byte[dfu.Length];
+                Assert.Equal(dfu.Length, HIDPPWrapper.GetCustomConfig(device.Path, device.Index, readback));
+                Assert.Equal(area, readback);
+            }
         }
     }
 }
