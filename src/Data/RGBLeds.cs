@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace ObvaTia.Data
@@ -15,8 +16,9 @@ namespace ObvaTia.Data
     }
 
     /// <summary>
-    /// The LED tables of the supported keyboards. Keys' LEDs come first, named by legend, then the
-    /// indicators in IndicatorType order. Index 0 is unused, because 0 means no selection.
+    /// The LED tables of the supported keyboards: the keys' LEDs, named by legend. The indicators'
+    /// LEDs follow them in IndicatorType order and are left out of the tables, because the program
+    /// maps them itself. Index 0 is unused, because 0 means no selection.
     /// </summary>
     public static class RGBLeds
     {
@@ -48,13 +50,11 @@ namespace ObvaTia.Data
             "LightSpeed", "Bluetooth", "Game Mode", "Brightness", "Logo"
         };
 
-        private static readonly string[] indicators = {
-            "LightSpeed Indicator", "Bluetooth Indicator", "Game Mode Indicator"
-        };
+        private static readonly int indicatorsCount = Enum.GetValues<IndicatorType>().Length;
 
         private static readonly Dictionary<KeyboardDeviceType, List<RGBLed>> ledMaps = new Dictionary<KeyboardDeviceType, List<RGBLed>> {
-            { KeyboardDeviceType.G915, BuildLeds(mainKeys, fullSizeKeys, systemKeys, indicators) },
-            { KeyboardDeviceType.G915TKL, BuildLeds(mainKeys, systemKeys, indicators) }
+            { KeyboardDeviceType.G915, BuildLeds(mainKeys, fullSizeKeys, systemKeys) },
+            { KeyboardDeviceType.G915TKL, BuildLeds(mainKeys, systemKeys) }
         };
 
         private static List<RGBLed> BuildLeds(params string[][] groups)
@@ -86,7 +86,7 @@ namespace ObvaTia.Data
 
         public static int GetIndicatorsCount(KeyboardDeviceType deviceType)
         {
-            return LedIndexs(deviceType) != null ? indicators.Length : 0;
+            return LedIndexs(deviceType) != null ? indicatorsCount : 0;
         }
 
         /// <summary>
@@ -95,19 +95,20 @@ namespace ObvaTia.Data
         public static byte? GetIndicatorIndex(KeyboardDeviceType deviceType, IndicatorType indicator)
         {
             var leds = LedIndexs(deviceType);
-            if (leds == null || (byte)indicator < 1 || (byte)indicator > indicators.Length)
+            if (leds == null || (byte)indicator < 1 || (byte)indicator > indicatorsCount)
             {
                 return null;
             }
-            return (byte)(leds.Count - indicators.Length + (byte)indicator);
+            return (byte)(leds.Count + (byte)indicator);
         }
 
         /// <summary>
-        /// Full brightness for every LED of the device, 0 for an index it lacks.
+        /// Full brightness for every LED of the device, its indicators' too, 0 for an index it lacks.
         /// </summary>
         public static byte GetLedBrightness(KeyboardDeviceType deviceType, byte index)
         {
-            return IsValidLedIndex(deviceType, index) ? (byte)0xFF : (byte)0;
+            var leds = LedIndexs(deviceType);
+            return leds != null && index > 0 && index <= leds.Count + indicatorsCount ? (byte)0xFF : (byte)0;
         }
 
         /// <summary>
