@@ -436,6 +436,7 @@ namespace ObvaTia.ViewModels
             keyboardLayerDFUConfig = null;
             keyboardLayerConfigs.Clear();
             _keyboardRGBMappings.Clear();
+            _rgbBrightnessScale = 1;
             RGBMappingChanged = false;
             _needResetDevice = false;
             KeyboardLayerIndexs.Clear();
