@@ -76,8 +76,9 @@ namespace ObvaTia.Data {
         /// missing parent directory is created first, and false is returned if that fails.
         /// </summary>
         public static bool WriteBytes(string path, byte[] data, bool overwrite = true) {
-            // create directory
-            if (!FileExist(path) && !CreateDirectory(Path.GetDirectoryName(path))) {
+            // create directory; a bare file name has none and goes to the current one
+            var directory = Path.GetDirectoryName(path);
+            if (!FileExist(path) && !string.IsNullOrEmpty(directory) && !CreateDirectory(directory)) {
                 return false;
             }
 
@@ -329,9 +330,8 @@ namespace ObvaTia.Data {
         }
 
         /// <summary>
-        /// Directory.GetFiles already returns full paths, and Path.Combine keeps a rooted second
-        /// part, so each entry keeps its own path. An error part way through returns the entries
-        /// collected so far.
+        /// Directory.GetFiles already returns each entry's path joined to the given one, so it is
+        /// used as it is. An error part way through returns the entries collected so far.
         /// </summary>
         public static List<FileInfo> GetFileInfos(string path) {
             var result = new List<FileInfo>();
@@ -340,7 +340,7 @@ namespace ObvaTia.Data {
                     var files = Directory.GetFiles(path);
                     if (files != null && files.Length > 0) {
                         foreach (var i in files) {
-                            result.Add(GetFileInfo(Path.Combine(path, i)));
+                            result.Add(GetFileInfo(i));
                         }
                     }
                 }
@@ -378,8 +378,10 @@ namespace ObvaTia.Data {
             try {
                 Stream stream;
                 if (ReadApplicationResource(path, out stream)) {
-                    data = new byte[stream.Length];
-                    stream.Read(data, 0, (int)stream.Length);
+                    using (stream) {
+                        data = new byte[stream.Length];
+                        stream.Read(data, 0, (int)stream.Length);
+                    }
                 }
             }
             catch (Exception) {
@@ -453,6 +455,7 @@ namespace ObvaTia.Data {
             var stream = GetStreamFromEmbeddedResource(path);
             if (stream != null) {
                 try {
+                    using (stream)
                     using (var ms = new MemoryStream()) {
                         stream.CopyTo(ms);
                         return ms.ToArray();

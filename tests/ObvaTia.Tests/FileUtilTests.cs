@@ -29,6 +29,24 @@ namespace ObvaTia.Tests
         }
 
         [Fact]
+        public void RelativePathsResolveOnceAgainstTheCurrentFolder()
+        {
+            var current = Directory.GetCurrentDirectory();
+            FileUtil.CreateDirectory(folder);
+            try
+            {
+                Directory.SetCurrentDirectory(folder);
+                Assert.True(FileUtil.Write("a.txt", "bare"));
+                Assert.True(FileUtil.Write(Path.Combine("sub", "b.txt"), "nested"));
+                Assert.True(Assert.Single(FileUtil.GetFileInfos("sub")).Exists);
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(current);
+            }
+        }
+
+        [Fact]
         public void MoveAndDeleteFollowTheirRules()
         {
             var src = Path.Combine(folder, "src.txt");
