@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Windows;
 
 namespace ObvaTia.Data {
@@ -41,11 +42,11 @@ namespace ObvaTia.Data {
         }
 
         /// <summary>
-        /// Object.Equals compares array references, not contents, so an equal but separate array
-        /// returns false.
+        /// Compares the code bytes, so an equal but separate array, such as a code read back from
+        /// a device, matches too.
         /// </summary>
         public bool Equals(byte[] code) {
-            return Object.Equals(Code, code);
+            return StructuralComparisons.StructuralEqualityComparer.Equals(Code, code);
         }
 
         /// <summary>

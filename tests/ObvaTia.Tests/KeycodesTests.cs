@@ -13,6 +13,9 @@ namespace ObvaTia.Tests
             Assert.Equal(new[] { "KC_OEM_LIGHTSPEED", "KC_OEM_BLUETOOTH" }, Keycodes.Instance.RequiredKeys.Select(o => o.Name));
             Keycodes.Instance.SetUsage(KeycodeUsage.G915TKL);
             Assert.Equal(new[] { "KC_OEM_LIGHTSPEED", "KC_OEM_BLUETOOTH", "KC_OEM_FUNCTION" }, Keycodes.Instance.RequiredKeys.Select(o => o.Name));
+            // Codes read back from a device or a config are arrays of their own.
+            Assert.True(Keycodes.Instance.RequiredKeys[0].Equals("09000000".ToByteArray()));
+            Assert.False(Keycodes.Instance.RequiredKeys[0].Equals(Keycodes.Instance.RequiredKeys[1].Code));
         }
 
         [Fact]
