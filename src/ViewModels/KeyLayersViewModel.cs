@@ -297,18 +297,20 @@ namespace ObvaTia.ViewModels
             }
         }
 
+        int _keyboardLayersLoadId = 0;
         private async void InitializeKeyboardLayers(string configPath)
         {
-            // The old state is cleared before the await, so switching devices never mixes layer
-            // configs.
+            // The old state is cleared before the await, and a load whose state was cleared again
+            // meanwhile stops after each await, so switching devices never mixes layer configs.
             ClearKeyboardLayers();
+            var loadId = _keyboardLayersLoadId;
             var config = await Task.Run(() =>
             {
                 return LoadKeyboardConfig(configPath);
             });
             // Without a config the view stays cleared, and uploads fail because there is no DFU
             // config.
-            if (config == null)
+            if (config == null || loadId != _keyboardLayersLoadId)
             {
                 return;
             }
@@ -365,6 +367,10 @@ namespace ObvaTia.ViewModels
                     }
                 }
             });
+            if (loadId != _keyboardLayersLoadId)
+            {
+                return;
+            }
             InitializeKeyboardLayerItems(config.keymaps.layers, config.keymaps.layouts);
             // This is stored only after the layer items are built. KeyboardLayout changes before
             // that point do not rebuild the items.
@@ -432,6 +438,7 @@ namespace ObvaTia.ViewModels
 
         private void ClearKeyboardLayers()
         {
+            _keyboardLayersLoadId++;
             KeycodesDeinitialize();
             keyboardLayerDFUConfig = null;
             keyboardLayerConfigs.Clear();
