@@ -1132,15 +1132,14 @@ namespace ObvaTia.ViewModels
                     lock (hidppRequestLocker)
                     {
 
-                        // A failed read gives null. Exceptions return the empty default object
-                        // instead.
+                        // A failed or throwing read gives null.
                         if (!HIDPPDeviceManager.GetBatteryInfo(path, index, ref info))
                         {
                             info = null;
                         }
                     }
                 }
-                catch (Exception) { }
+                catch (Exception) { info = null; }
                 return info;
             });
         }
@@ -1160,7 +1159,7 @@ namespace ObvaTia.ViewModels
                         }
                     }
                 }
-                catch (Exception) { }
+                catch (Exception) { info = null; }
                 return info;
             });
         }
@@ -1399,17 +1398,17 @@ namespace ObvaTia.ViewModels
             // Retrieve from keyboard
             lock (hidppRequestLocker)
             {
-                // A short read shrinks the buffer to the bytes actually received. The parsing
-                // below still indexes by configured offsets, so they must fall inside what was
-                // returned.
+                // A short read shrinks the buffer to the bytes actually received, and an error
+                // code empties it. The parsing below indexes by configured offsets, so anything
+                // shorter than the full length counts as a failed readback.
                 var retCode = HIDPPWrapper.GetCustomConfig(device.Path, device.Index, buf);
                 if (retCode != buf.Length)
                 {
                     // resize and keep valid data
-                    Array.Resize(ref buf, retCode);
+                    Array.Resize(ref buf, Math.Max(retCode, 0));
                 }
             }
-            if (buf.Length == 0)
+            if (buf.Length < length)
             {
                 // retrieve failed
                 return false;
