@@ -22,7 +22,7 @@ namespace ObvaTia.ViewModels
     {
         public KeyLayersViewModel()
         {
-            batteryInfoUpdateTimer = new DispatcherTimer(TimeSpan.FromMinutes(2), DispatcherPriority.Background, UpdateKeyboardDeviceBatterInfoCallback, Application.Current.Dispatcher)
+            batteryInfoUpdateTimer = new DispatcherTimer(TimeSpan.FromMinutes(2), DispatcherPriority.Background, UpdateKeyboardDeviceBatteryInfoCallback, Application.Current.Dispatcher)
             {
                 IsEnabled = false
             };
@@ -811,7 +811,7 @@ namespace ObvaTia.ViewModels
         {
             // null means another enumeration is running or it failed. The refresh is then skipped,
             // and the current list is kept.
-            var devices = await EmurateKeyboardDevices();
+            var devices = await EnumerateKeyboardDevices();
             if (devices == null)
             {
                 return;
@@ -1012,10 +1012,10 @@ namespace ObvaTia.ViewModels
             try
             {
                 var path = FileUtil.GetDirectoryName(fileName);
-                StartupInfo staupInfo = new StartupInfo();
+                StartupInfo startupInfo = new StartupInfo();
                 ProcessInfo processInfo = new ProcessInfo();
                 // The creation flags are passed through unchanged.
-                NativeWrapper.Win32CreateProcess(fileName, null, false, 0x08000220, path, ref staupInfo, ref processInfo);
+                NativeWrapper.Win32CreateProcess(fileName, null, false, 0x08000220, path, ref startupInfo, ref processInfo);
             }
             catch (Exception) { }
         }
@@ -1050,20 +1050,20 @@ namespace ObvaTia.ViewModels
             catch { }
         }
 
-        bool isEmuratingKeyboardDevices = false;
-        readonly object emurateKeyboardDevicesLocker = new object();
-        private async Task<List<DeviceInfo>> EmurateKeyboardDevices()
+        bool isEnumeratingKeyboardDevices = false;
+        readonly object enumerateKeyboardDevicesLocker = new object();
+        private async Task<List<DeviceInfo>> EnumerateKeyboardDevices()
         {
             return await Task.Run(() =>
             {
-                lock (emurateKeyboardDevicesLocker)
+                lock (enumerateKeyboardDevicesLocker)
                 {
                     // Only one enumeration runs at a time. A second caller gets null right away.
-                    if (isEmuratingKeyboardDevices)
+                    if (isEnumeratingKeyboardDevices)
                     {
                         return null;
                     }
-                    isEmuratingKeyboardDevices = true;
+                    isEnumeratingKeyboardDevices = true;
                 }
                 List<DeviceInfo> devices = null;
                 try
@@ -1078,7 +1078,7 @@ namespace ObvaTia.ViewModels
                 // exclude each other.
                 lock (hidppRequestLocker)
                 {
-                    isEmuratingKeyboardDevices = false;
+                    isEnumeratingKeyboardDevices = false;
                 }
                 return devices;
             });
@@ -1096,7 +1096,7 @@ namespace ObvaTia.ViewModels
             batteryInfoUpdateTimer.IsEnabled = false;
         }
 
-        private async void UpdateKeyboardDeviceBatterInfoCallback(object sender, EventArgs e)
+        private async void UpdateKeyboardDeviceBatteryInfoCallback(object sender, EventArgs e)
         {
             // A battery poll is skipped during uploads and refreshes so it does not hold the HID++
             // lock.
