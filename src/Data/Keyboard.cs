@@ -8,8 +8,8 @@ namespace ObvaTia.Data {
     /// Maps each layer type to an application resource string; a missing key gives null.
     /// </summary>
     public static class KeyboardLayerTypeExtensions {
-        public static string ToLocalizedString(this KeyboardLayerType keycodeType) {
-            switch (keycodeType) {
+        public static string ToLocalizedString(this KeyboardLayerType layerType) {
+            switch (layerType) {
                 case KeyboardLayerType.Default:
                     return Application.Current.Resources["unknown"] as String;
                 case KeyboardLayerType.Encoder:

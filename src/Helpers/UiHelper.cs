@@ -79,22 +79,22 @@ namespace ObvaTia.Helpers
                 dialog.Title = string.Empty;
                 dialog.Content = content;
                 dialog.DialogHeight = 200;
-                var ret = content as IDialogContent;
-                if (ret != null)
+                var dialogContent = content as IDialogContent;
+                if (dialogContent != null)
                 {   
-                    if (!string.IsNullOrEmpty(ret.Title))
+                    if (!string.IsNullOrEmpty(dialogContent.Title))
                     {
-                        dialog.Title = ret.Title;
+                        dialog.Title = dialogContent.Title;
                     }                        
-                    dialog.ButtonLeftName = ret.ButtonLeftName;
-                    dialog.ButtonLeftVisibility = ret.ButtonLeftVisibility;
-                    dialog.ButtonRightName = ret.ButtonRightName;
-                    dialog.ButtonRightVisibility = ret.ButtonRightVisibility;
-                    if (ret.DialogHeight > 0)
+                    dialog.ButtonLeftName = dialogContent.ButtonLeftName;
+                    dialog.ButtonLeftVisibility = dialogContent.ButtonLeftVisibility;
+                    dialog.ButtonRightName = dialogContent.ButtonRightName;
+                    dialog.ButtonRightVisibility = dialogContent.ButtonRightVisibility;
+                    if (dialogContent.DialogHeight > 0)
                     {
                         // Adds 165 when there is a title and 145 without one, so 334 of content
                         // becomes 499.
-                        dialog.DialogHeight = ret.DialogHeight + (string.IsNullOrEmpty(dialog.Title) ? 145 : 165);
+                        dialog.DialogHeight = dialogContent.DialogHeight + (string.IsNullOrEmpty(dialog.Title) ? 145 : 165);
                     }                        
                 }                                        
                 var result = await dialog.ShowAndWaitAsync(true);                

@@ -461,18 +461,18 @@ namespace ObvaTia.ViewModels
             {
                 return;
             }
-            var ppath = await Task.Run(() =>
+            var config = await Task.Run(() =>
             {
                 // reload config file
                 return LoadKeyboardConfig(KeyboardDeviceItem.ConfigPath);
             });
-            if (ppath != null && ppath.keymaps != null && ppath.keymaps.layers != null)
+            if (config != null && config.keymaps != null && config.keymaps.layers != null)
             {
-                InitializeKeyboardLayerItems(ppath.keymaps.layers, ppath.keymaps.layouts);
+                InitializeKeyboardLayerItems(config.keymaps.layers, config.keymaps.layouts);
             }
             // This is assigned even when it is null. UpdateKeyboardLayout then does nothing until
             // a config loads again.
-            _keyboardConfig = ppath;
+            _keyboardConfig = config;
             _rgbBrightnessScale = 1;
             // Repair resets the brightness scale to 1 and forces a device reset once the
             // write-back succeeds.
@@ -539,7 +539,7 @@ namespace ObvaTia.ViewModels
             IsUploading = true;
             var success = await Task.Run(() =>
             {
-                bool net = false;
+                bool uploaded = false;
                 try
                 {
                     // The local cache is written only for firmware that cannot be read back.
@@ -557,10 +557,10 @@ namespace ObvaTia.ViewModels
                         }
                         SaveCustomKeyboardLayerConfig(ref layers);
                     }
-                    net = UploadKeyboardCustomConfig();
+                    uploaded = UploadKeyboardCustomConfig();
                 }
                 catch (Exception) { }
-                return net;
+                return uploaded;
             });
             IsUploadingDismissButtonVisible = Visibility.Visible;
             if (success)
@@ -1168,16 +1168,16 @@ namespace ObvaTia.ViewModels
         {
             return Task.Run<bool>(() =>
             {
-                bool retVal_ = false;
+                bool result = false;
                 try
                 {
                     lock (hidppRequestLocker)
                     {
-                        retVal_ = HIDPPWrapper.UpdateDeviceProperty(path, index, ref propertyInfo);
+                        result = HIDPPWrapper.UpdateDeviceProperty(path, index, ref propertyInfo);
                     }
                 }
                 catch (Exception) { }
-                return retVal_;
+                return result;
             });
         }
 
@@ -1222,15 +1222,15 @@ namespace ObvaTia.ViewModels
                         // (column + row * Columns) keycode slots, shifted past the DFU head and
                         // this layer's Offset. Example: row 2, column 3, 21 columns, keycode
                         // length 4, head 16, offset 0 gives (3 + 42) * 4 + 16 = 196.
-                        var brd = (codeData.Matrix[1] + codeData.Matrix[0] * config.Columns) * Keycodes.KeycodeLength + keyboardLayerDFUConfig.Head.Length + config.Offset;
+                        var offset = (codeData.Matrix[1] + codeData.Matrix[0] * config.Columns) * Keycodes.KeycodeLength + keyboardLayerDFUConfig.Head.Length + config.Offset;
                         if (i > 0 && config.FnType == KeyboardLayerFnType.Software)
                         {
                             // With software Fn, code i belongs to Fn layer i, and each layer is a
                             // full Rows * Columns block of keycodes further on. Index 0 stays in
                             // the base block.
-                            brd += config.Columns * config.Rows * Keycodes.KeycodeLength * i;
+                            offset += config.Columns * config.Rows * Keycodes.KeycodeLength * i;
                         }
-                        codeData.Code.CopyTo(buf, brd);
+                        codeData.Code.CopyTo(buf, offset);
                     }
                 }
 

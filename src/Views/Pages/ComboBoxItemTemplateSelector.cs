@@ -26,7 +26,7 @@ namespace ObvaTia.Views.Pages
         /// <returns>样式</returns>
         public override DataTemplate SelectTemplate(object item, DependencyObject container)
         {
-            bool isOnlyItem = false;
+            bool isSelectionBox = false;
             // The container's TemplatedParent is the ComboBox itself only for the selection box's
             // content presenter; list entries are templated by their ComboBoxItem, so they fall
             // through to ItemTemplate.
@@ -34,12 +34,12 @@ namespace ObvaTia.Views.Pages
             {
                 if (fe.TemplatedParent is ComboBox)
                 {
-                    isOnlyItem = true;
+                    isSelectionBox = true;
                 }
             }
             // If either template property is left unset, null is returned and the default
             // presentation applies.
-            if (isOnlyItem)
+            if (isSelectionBox)
             {
                 return SelectedItemTemplate;
             }
