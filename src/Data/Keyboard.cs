@@ -238,7 +238,7 @@ namespace ObvaTia.Data {
         /// An unknown device type falls back to the first map, and an unknown extended id falls
         /// back to that map's first entry, so a result is always returned.
         /// </summary>
-        private static Tuple<String, String, String, KeyboardDeviceColorType> getExtentedModelInfo(KeyboardDeviceType deviceType, byte extModelId) {
+        private static Tuple<String, String, String, KeyboardDeviceColorType> GetExtendedModelInfo(KeyboardDeviceType deviceType, byte extModelId) {
             if (!extModelInfoMaps.TryGetValue(deviceType, out var infoMaps)) {
                 infoMaps = extModelInfoMaps.FirstOrDefault().Value;
             }
@@ -258,19 +258,19 @@ namespace ObvaTia.Data {
         }
 
         public static String GetDeviceName(KeyboardDeviceType deviceType, byte extModelId) {
-            return getExtentedModelInfo(deviceType, extModelId).Item1;
+            return GetExtendedModelInfo(deviceType, extModelId).Item1;
         }
 
         public static String GetModelName(KeyboardDeviceType deviceType, byte extModelId) {
-            return getExtentedModelInfo(deviceType, extModelId).Item2;
+            return GetExtendedModelInfo(deviceType, extModelId).Item2;
         }
 
         public static String GetModelDisplayName(KeyboardDeviceType deviceType, byte extModelId) {
-            return getExtentedModelInfo(deviceType, extModelId).Item3;
+            return GetExtendedModelInfo(deviceType, extModelId).Item3;
         }
 
         public static KeyboardDeviceColorType GetModelColor(KeyboardDeviceType deviceType, byte extModelId) {
-            return getExtentedModelInfo(deviceType, extModelId).Item4;
+            return GetExtendedModelInfo(deviceType, extModelId).Item4;
         }
 
         public static bool IsModifyModelAvaliabled(KeyboardDeviceType deviceType) {
