@@ -320,8 +320,7 @@ namespace ObvaTia.Data {
         /// </summary>
         public static FileInfo GetFileInfo(string path) {
             try {
-                var fileinfo = new FileInfo(path);
-                return fileinfo;
+                return new FileInfo(path);
             }
             catch (Exception) {
             }
@@ -358,8 +357,7 @@ namespace ObvaTia.Data {
         public static string[] GetFiles(string path) {
             if (Directory.Exists(path)) {
                 try {
-                    var files = Directory.GetFiles(path);
-                    return files;
+                    return Directory.GetFiles(path);
                 }
                 catch (Exception) {
                 }

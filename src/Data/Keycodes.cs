@@ -57,7 +57,7 @@ namespace ObvaTia.Data
                 Type = KeycodeType.Basic,
                 Alias = "Transparent",
                 Alias2 = "∨",
-                Code = new byte[4]
+                Code = new byte[KeycodeLength]
             },
             new()
             {

@@ -379,13 +379,12 @@ namespace ObvaTia.ViewModels
 
         private KeyboardConfig LoadKeyboardConfig(string path)
         {
-            KeyboardConfig config = null;
             var text = FileUtil.GetStringFromEmbeddedResource(path);
             if (!string.IsNullOrEmpty(text))
             {
                 return JsonUtil.Deserialize<KeyboardConfig>(text);
             }
-            return config;
+            return null;
         }
 
         private void InitializeKeyboardLayerItems(List<KeyboardLayer> layers, List<KeyboardLayerLayoutType> layoutTypes)
@@ -527,7 +526,7 @@ namespace ObvaTia.ViewModels
                     required.Add(key.Key);
                 }
             }
-            if (required.Count() > 0)
+            if (required.Count > 0)
             {
                 await UiHelper.Instance.ShowDialogAsync(new Views.Dialogs.RequiredKeyUnsetDialog(required));
                 return;
@@ -1029,8 +1028,7 @@ namespace ObvaTia.ViewModels
             try
             {
                 var propertyInfo = await GetDevicePropertyInfo(keyboardDevice.Info.Path, keyboardDevice.Info.Index);
-                // keyboardDevice cannot be null here. It was checked on entry.
-                if (propertyInfo != null && keyboardDevice != null)
+                if (propertyInfo != null)
                 {
                     keyboardDevice.UpdatePropertyInfo(propertyInfo);
                     // This can rebuild the layer items through the KeyboardLayout setter.
@@ -1042,7 +1040,7 @@ namespace ObvaTia.ViewModels
             try
             {
                 var batteryInfo = await GetBatteryInfo(keyboardDevice.Info.Path, keyboardDevice.Info.Index);
-                if (batteryInfo != null && keyboardDevice != null)
+                if (batteryInfo != null)
                 {
                     keyboardDevice.UpdateBatteryInfo(batteryInfo);
                 }
@@ -1109,7 +1107,7 @@ namespace ObvaTia.ViewModels
             {
                 return;
             }
-            var device = keyboardDevice?.Info;
+            var device = keyboardDevice.Info;
             if (device == null)
             {
                 return;
@@ -1202,10 +1200,6 @@ namespace ObvaTia.ViewModels
             // The buffer is laid out as head, then the config area of Length bytes, then tail.
             // Every offset below is counted from the end of the head.
             var buf = new byte[keyboardLayerDFUConfig.Head.Length + keyboardLayerDFUConfig.Length + keyboardLayerDFUConfig.Tail.Length];
-            if (buf == null)
-            {
-                return false;
-            }
             keyboardLayerDFUConfig.Head.CopyTo(buf, 0);
             keyboardLayerDFUConfig.Tail.CopyTo(buf, keyboardLayerDFUConfig.Head.Length + keyboardLayerDFUConfig.Length);
 
@@ -1486,9 +1480,8 @@ namespace ObvaTia.ViewModels
             if (keyboardLayerConfigs.TryGetValue(KeyboardLayerType.LEDCurrentScale, out config))
             {
                 var offset = config.Offset;
-                uint value = ((uint)(buf[offset] & 0xff)) + (((uint)buf[offset + 1]) << 8) + (((uint)buf[offset + 2]) << 16) + (((uint)buf[offset + 3]) << 24);
-                // value >= 0 is always true for uint. The real limit is the upper bound of 0xff.
-                if (value >= 0 && value <= 0xff)
+                uint value = buf[offset] + ((uint)buf[offset + 1] << 8) + ((uint)buf[offset + 2] << 16) + ((uint)buf[offset + 3] << 24);
+                if (value <= 0xff)
                 {
                     _rgbBrightnessScale = (int)value;
                 }
