@@ -210,7 +210,7 @@ namespace ObvaTia.ViewModels
 
         KeyboardLayerDFUConfig keyboardLayerDFUConfig = null;
         Dictionary<KeyboardLayerType, KeyboardLayerConfig> keyboardLayerConfigs = new Dictionary<KeyboardLayerType, KeyboardLayerConfig>();
-        KeyboardConfig _keyboardConfig { get; set; }
+        KeyboardConfig _keyboardConfig;
 
         private string GetCustomKeyboardLayerConfigPath()
         {
@@ -915,7 +915,7 @@ namespace ObvaTia.ViewModels
 
             // Model and name fields go into propertyInfo only when they differ. Fields left unset
             // are the ones not to be changed.
-            if (extModelId > 0 && !object.Equals(deviceItem.PropertyInfo.ExtendedModelId, extModelId))
+            if (extModelId > 0 && deviceItem.PropertyInfo.ExtendedModelId != extModelId)
             {
                 propertyInfo.ExtendedModelId = extModelId;
                 var deviceName = KeyboardConfigs.GetDeviceName(deviceType, extModelId);
